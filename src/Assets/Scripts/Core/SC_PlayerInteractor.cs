@@ -1,0 +1,85 @@
+using TMPro;
+using UnityEngine;
+
+namespace Assets.Scripts.Core
+{
+    /// <summary>
+    /// Keeps one focused interactable and drives it with the E key, showing or hiding the prompt
+    /// text.
+    /// </summary>
+    public class SC_PlayerInteractor : SC_Interactor
+    {
+        private SC_Interactable m_interactableCollided;
+        
+        [SerializeField] private bool m_debug = true;
+
+        void Start()
+        {
+            HideText();
+        }
+
+        public override void OnInteractableEnter(SC_Interactable l_interactable)
+        {
+            ShowText();
+            // Only one interactable is held; entering a second replaces the first.
+            m_interactableCollided = l_interactable;
+
+            if (m_debug) print($"[PLAYER_INTERACTOR] Gained focus on {l_interactable.name}");
+        }
+
+        public override void OnInteractableExit(SC_Interactable l_interactable)
+        {
+            // Any exit clears focus, even if it belongs to a different interactable than the one
+            // held.
+            HideText();
+
+            if (m_interactableCollided != null)
+            {
+                if (m_debug) print($"[PLAYER_INTERACTOR] Lost focus on {l_interactable.name}");
+                m_interactableCollided = null;
+            }
+        }
+        
+        void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.E))
+            {
+                if (m_interactableCollided != null)
+                {
+                    // The interactable may destroy itself here, as an artifact does; the Unity
+                    // null check then fails on key release.
+                    m_interactableCollided.OnInteractPressed();
+                    HideText();
+                }
+            }
+            
+            if (Input.GetKeyUp(KeyCode.E))
+            {
+                if (m_interactableCollided != null)
+                {
+                    m_interactableCollided.OnInteractReleased();
+                    HideText();
+                }
+            }
+        }
+
+        void HideText()
+        {
+            // Needs an object tagged INTERACT_TEXT with a TextMeshProUGUI, or this throws.
+            var obj = GameObject.FindGameObjectWithTag("INTERACT_TEXT");
+
+            TextMeshProUGUI textMeshProUGUI = obj.GetComponent<TextMeshProUGUI>();
+
+            textMeshProUGUI.alpha = 0f;
+        }
+        
+        void ShowText()
+        {
+            var obj = GameObject.FindGameObjectWithTag("INTERACT_TEXT");
+
+            TextMeshProUGUI textMeshProUGUI = obj.GetComponent<TextMeshProUGUI>();
+            
+            textMeshProUGUI.alpha = 1f;
+        }
+    }
+}
