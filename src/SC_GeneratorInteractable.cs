@@ -34,6 +34,7 @@ public class SC_GeneratorInteractable : SC_Interactable
             m_timer = 0;
             m_alarm = Random.Range(0.1f, 2f);
             m_enabled = !m_enabled;
+            m_light.enabled = m_enabled;
         }
     }
 

@@ -142,8 +142,10 @@ public class SC_PlayerController : MonoBehaviour
     {
         // Each press creates one arrow per artifact; HideArrows deactivates arrows but keeps them
         // in the list, so the list grows with every press.
-        foreach (var item in gameManager.m_artifactsPrefabs)
+        foreach (var item in gameManager.m_artifactsInstances)
         {
+            // Picked artifacts are destroyed but stay in the list.
+            if (item == null) continue;
             Canvas instantiatedArrow = Instantiate(arrowCanvasPrefab, transform);
             arrowCanvases.Add(instantiatedArrow);
             UpdateArrowDirection(instantiatedArrow, item.transform);
@@ -152,6 +154,9 @@ public class SC_PlayerController : MonoBehaviour
 
     private void UpdateArrowDirection(Canvas arrowCanvas, Transform artifactTransform)
     {
+        Vector3 l_direction = artifactTransform.position - arrowCanvas.transform.position;
+        l_direction.y = 0;
+        arrowCanvas.transform.rotation = Quaternion.LookRotation(l_direction);
     }
 
     private void HideArrows()

@@ -430,9 +430,7 @@ namespace Assets.Scripts.Core
             string json = JsonUtility.ToJson(data);
 
             DateTime time = DateTime.Now;
-            // Fields are not zero-padded, so different moments can form the same name and
-            // overwrite an earlier save.
-            string filename = time.Month.ToString() + time.Day.ToString() + time.Hour.ToString() + time.Minute.ToString() + time.Second.ToString();
+            string filename = time.ToString("MMddHHmmss");
             using (StreamWriter writer = new StreamWriter(Path.Combine(Application.persistentDataPath, filename + ".json")))
             {
                 writer.Write(json);

@@ -205,8 +205,7 @@ namespace Assets.Scripts.UI
             SC_GameManager.Get().m_isInCutscene = true;
             m_videoImage.enabled = true;
             print("video enabled : " + m_videoImage.enabled);
-            // The length is cut to whole seconds, so a 7.9 s clip releases at 7 s, before its end.
-            yield return new WaitForSeconds((int)p_length);
+            yield return new WaitForSeconds((float)p_length);
             m_videoImage.enabled = false;
             print("then video enabled : " + m_videoImage.enabled);
             m_videoPlayer.clip = null;
