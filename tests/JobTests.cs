@@ -186,6 +186,8 @@ public class JobTests
     public void J07_PickingArtifactsChecksThemAndOpensTheExit()
     {
         SC_GameManager l_manager = Ready();
+        // An exit on the same spot as an artifact would take the focus.
+        l_manager.m_exitInstance.transform.position = new Vector3(-100, 0, -100);
         var l_artifacts = l_manager.m_artifactsInstances.ToList();
         foreach (SC_ArtifactInteractable l_artifact in l_artifacts)
         {
@@ -279,7 +281,7 @@ public class JobTests
     {
         SC_GameManager l_manager = Ready();
         Object.Destroy(l_manager.m_artifactsInstances[0].gameObject);
-        Engine.Frame();
+        Put(Room);
         Engine.Frame(KeyCode.F);
         Assert.Equal(2, Player.arrowCanvases.Count);
         for (int i = 0; i < 2; i++)
@@ -419,10 +421,10 @@ public class JobTests
         Assert.InRange(Score - l_score, 5000, 5001);
         Assert.Equal("Win", Canvas<VideoPlayer>("m_videoPlayer").clip.name);
 
-        DateTime l_before = DateTime.Now.AddSeconds(-1);
+        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         Seconds(6.3f);
         Assert.Equal(l_builds + 1, MainScene.Builds);
-        string l_save = Directory.GetFiles(Application.persistentDataPath).Single(f => File.GetLastWriteTime(f) >= l_before);
+        string l_save = Assert.Single(Directory.GetFiles(Application.persistentDataPath));
         Assert.Matches(@"^\{""name"":""NoName"",""score"":\d+\}$", File.ReadAllText(l_save));
     }
 
