@@ -111,7 +111,6 @@ namespace UnityEngine
         public static Color white => new(1, 1, 1);
         public static Color black => new(0, 0, 0);
         public static Color red => new(1, 0, 0);
-        public static Color green => new(0, 1, 0);
         public static Color blue => new(0, 0, 1);
         public static Color yellow => new(1, 0.92f, 0.016f);
         public static Color magenta => new(1, 0, 1);

@@ -314,9 +314,7 @@ public class JobTests
         Assert.Equal(Color.red, l_fov.color);
         Assert.Equal(4.5f, l_enemy.GetComponent<NavMeshAgent>().speed);
 
-        var l_cover = new GameObject("Cover") { layer = LayerMask.NameToLayer("COVER") };
-        l_cover.transform.position = Room + new Vector3(0, 1, 3.5f);
-        l_cover.AddComponent<BoxCollider>().size = new Vector3(2, 2, 0.2f);
+        Cover(Room + new Vector3(0, 1, 3.5f));
         Seconds(1);
         Assert.Equal(SC_EEnemyState.ALERTED, l_enemy.m_state);
 

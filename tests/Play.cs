@@ -93,6 +93,14 @@ public static class Play
         return l_enemy;
     }
 
+    /// <summary>A wall on the COVER layer, 2 wide along x.</summary>
+    public static void Cover(Vector3 p_position)
+    {
+        var l_cover = new GameObject("Cover") { layer = LayerMask.NameToLayer("COVER") };
+        l_cover.transform.position = p_position;
+        l_cover.AddComponent<BoxCollider>().size = new Vector3(2, 2, 0.2f);
+    }
+
     public static Vector3 Room => Manager.m_currentRoom.transform.position;
 
     public static string Log(Action p_action)

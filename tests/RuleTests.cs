@@ -73,9 +73,7 @@ public class RuleTests
         Put(Room + new Vector3(0, 0, 5));
         Seconds(1);
         Assert.Equal(SC_EEnemyState.CHASING, l_enemy.m_state);
-        var l_cover = new GameObject("Cover") { layer = LayerMask.NameToLayer("COVER") };
-        l_cover.transform.position = Room + new Vector3(0, 1, 3.5f);
-        l_cover.AddComponent<BoxCollider>().size = new Vector3(2, 2, 0.2f);
+        Cover(Room + new Vector3(0, 1, 3.5f));
         Seconds(1, KeyCode.LeftShift, KeyCode.LeftArrow);
         Assert.Equal(SC_EEnemyState.ALERTED, l_enemy.m_state);
         Seconds(3.5f);
