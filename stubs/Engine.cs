@@ -288,7 +288,7 @@ namespace UnityEngine
         /// </summary>
         private static void StepPhysics()
         {
-            Collider[] l_colliders = LiveComponents().OfType<Collider>().Where(c => c.enabled).ToArray();
+            Collider[] l_colliders = LiveColliders().ToArray();
             var l_bounds = l_colliders.Select(c => c.WorldBounds()).ToArray();
             var l_roots = l_colliders.Select(c => c.transform.root).ToArray();
             var l_contacts = new HashSet<(Collider, Collider)>();
