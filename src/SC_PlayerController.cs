@@ -140,8 +140,7 @@ public class SC_PlayerController : MonoBehaviour
 
     public void DisplayArrow()
     {
-        // Each press creates one arrow per artifact; HideArrows deactivates arrows but keeps them
-        // in the list, so the list grows with every press.
+        // Each press creates one arrow per artifact; HideArrows destroys them and empties the list.
         foreach (var item in gameManager.m_artifactsInstances)
         {
             // Picked artifacts are destroyed but stay in the list.
@@ -163,8 +162,9 @@ public class SC_PlayerController : MonoBehaviour
     {
         foreach (Canvas arrowCanvas in arrowCanvases)
         {
-            arrowCanvas.gameObject.SetActive(false);
+            Destroy(arrowCanvas.gameObject);
         }
+        arrowCanvases.Clear();
     }
 
     public void SetLampCharge(bool p_charged)

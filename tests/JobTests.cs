@@ -46,6 +46,7 @@ public class JobTests
     {
         Start();
         Assert.True(Map.roomsCount > 5);
+        Assert.Equal(Map.rooms.Count, Map.roomsCount);
         var l_cells = Map.rooms.ToDictionary(r => (X: (int)(r.transform.position.x / 12), Y: (int)(r.transform.position.z / 12)));
         Assert.All(l_cells.Keys, c => Assert.InRange(c.X, 0, 4));
         foreach (var (l_cell, l_room) in l_cells)
@@ -290,8 +291,9 @@ public class JobTests
             l_toArtifact.y = 0;
             Assert.True(Vector3.Angle(l_toArtifact, Player.arrowCanvases[i].transform.forward) < 1);
         }
+        var l_arrows = Player.arrowCanvases.ToList();
         Engine.Frame();
-        Assert.All(Player.arrowCanvases, a => Assert.False(a.gameObject.activeSelf));
+        Assert.All(l_arrows, a => Assert.True(a == null));
     }
 
     [Fact]

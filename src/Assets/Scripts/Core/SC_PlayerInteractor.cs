@@ -29,12 +29,10 @@ namespace Assets.Scripts.Core
 
         public override void OnInteractableExit(SC_Interactable l_interactable)
         {
-            // Any exit clears focus, even if it belongs to a different interactable than the one
-            // held.
-            HideText();
-
-            if (m_interactableCollided != null)
+            // Only leaving the held interactable clears the focus.
+            if (m_interactableCollided == l_interactable)
             {
+                HideText();
                 if (m_debug) print($"[PLAYER_INTERACTOR] Lost focus on {l_interactable.name}");
                 m_interactableCollided = null;
             }

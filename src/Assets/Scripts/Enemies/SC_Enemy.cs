@@ -100,7 +100,8 @@ namespace Assets.Scripts.Enemies
             {
                 PlayRandomClip();
             }
-            if (m_isWaitingForDestination)
+            // The request waits until Activate has enabled the agent.
+            if (m_isWaitingForDestination && m_agent.enabled)
             {
                 Vector3 destinationVector = GetDestinationVector();
                 // The height is forced to 0.1 before the path is requested.
@@ -136,9 +137,10 @@ namespace Assets.Scripts.Enemies
             Vector3 targetVector = (m_playerInstance.transform.position - transform.position);
             float playerDistance = Vector3.Distance(transform.position, m_playerInstance.transform.position);
             float detectionAngle = Vector3.Angle(targetVector, transform.forward);
-            // The player is hidden if a COVER wall is nearer than the player or if they are more
-            // than m_detectionAngle degrees off the enemy's forward axis.
-            if (IsPointCovered(targetVector, playerDistance) || detectionAngle > m_detectionAngle)
+            // The player is hidden if they are beyond m_detectionRange, if a COVER wall is nearer
+            // than the player or if they are more than m_detectionAngle degrees off the enemy's
+            // forward axis.
+            if (playerDistance > m_detectionRange || IsPointCovered(targetVector, playerDistance) || detectionAngle > m_detectionAngle)
             {
                     
                 if (m_state == SC_EEnemyState.CHASING)
@@ -262,9 +264,9 @@ namespace Assets.Scripts.Enemies
                         if (m_currentRoom == null)
                         {
                             Debug.LogError("[ENEMY] Enemy is in no room !");
+                            // Without a room the enemy stays where it is.
+                            return transform.position;
                         }
-                        // Throws when no room has been set, because the error log above does not
-                        // return.
                         return m_currentRoom.GetRandomLocation();
                     }
             }

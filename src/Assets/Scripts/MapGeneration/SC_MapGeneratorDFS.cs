@@ -90,9 +90,7 @@ namespace Assets.Scripts.MapGeneration
 
         private void Awake()
         {
-            // Instantiate copies the new object, so the scene ends up with two "RoomObjectsRoot"
-            // objects. Only the copy is used as parent.
-            GameObject go = Instantiate(new GameObject("RoomObjectsRoot"));
+            GameObject go = new GameObject("RoomObjectsRoot");
             m_roomObjectsParent = go.transform;
         }
 
@@ -175,12 +173,10 @@ namespace Assets.Scripts.MapGeneration
                 // whether its neighbours are explored, so rooms can appear that are only partly
                 // reached this way.
                 m_roomCells[new Vector2(currentCell.x, currentCell.y)] = true;
-                // A cell popped twice is counted again, so roomsCount can be more than the number
-                // of distinct rooms.
                 roomsCount++;
                 // Chances de générer une pièce.
                 // Si on crée, les pièces adjacentes sont supposées explorées, sinon, on arrête.
-                if (Random.Range(0, 100) <= m_roomGenerationChancesPercentage && roomsCount < m_maxLevelRooms)
+                if (Random.Range(0, 100) < m_roomGenerationChancesPercentage && roomsCount < m_maxLevelRooms)
                 {
                     List<Vector2> l_orderedNeighbours = new List<Vector2>()
                     {
@@ -193,9 +189,9 @@ namespace Assets.Scripts.MapGeneration
                     // Ajouter les nouvelles cases
                     foreach (Vector2 neighbour in l_orderedNeighbours)
                     {
-                        // The check skips cells already on the stack but not cells already set to
-                        // true, so explored cells can be pushed again.
-                        if (!stackCells.Contains(neighbour) && neighbour.x >= 0 && neighbour.x < m_targetLevelGridLength && neighbour.y >= 0 && neighbour.y < m_targetLevelGridLength)
+                        // Cells already on the stack or already rooms are skipped, so each room is
+                        // counted once.
+                        if (!stackCells.Contains(neighbour) && neighbour.x >= 0 && neighbour.x < m_targetLevelGridLength && neighbour.y >= 0 && neighbour.y < m_targetLevelGridLength && !m_roomCells[neighbour])
                         {
                             stackCells.Push(neighbour);
                         }

@@ -64,13 +64,13 @@ namespace Assets.Scripts.MapGeneration
             if (m_parentOfPossibleLocations == null)
             {
                 Debug.LogWarning("[ROOM] No parent of locations ! Creating one...");
-                // Without child locations the list is empty and Range(0, 0) returns 0, so the
-                // indexing below throws.
                 m_parentOfPossibleLocations = new GameObject("AddAParentLocationsPLEASE");
                 m_parentOfPossibleLocations.transform.parent = this.transform;
                 m_parentOfPossibleLocations.transform.localPosition = Vector3.zero;
             }
             List<Transform> l_locations = m_parentOfPossibleLocations.transform.GetChildren();
+            // Without child locations the parent itself is the location.
+            if (l_locations.Count == 0) return m_parentOfPossibleLocations.transform.position;
             return l_locations[Random.Range(0, l_locations.Count)].position;
         }
 
