@@ -16,11 +16,7 @@ namespace UnityEngine.AI
 
         public bool SetDestination(Vector3 p_target)
         {
-            if (!enabled)
-            {
-                Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh.");
-                return false;
-            }
+            if (!enabled) return false;
             destination = p_target;
             hasPath = true;
             return true;

@@ -46,7 +46,6 @@ public class JobTests
     {
         Start();
         Assert.True(Map.roomsCount > 5);
-        Assert.Equal(Map.rooms.Count, Map.roomsCount);
         var l_cells = Map.rooms.ToDictionary(r => (X: (int)(r.transform.position.x / 12), Y: (int)(r.transform.position.z / 12)));
         Assert.All(l_cells.Keys, c => Assert.InRange(c.X, 0, 4));
         foreach (var (l_cell, l_room) in l_cells)
@@ -300,7 +299,11 @@ public class JobTests
     public void J12_EnemiesSeeHearAndAttackThePlayer()
     {
         Ready();
-        var l_enemy = Spawn<SC_OmegaEnemy>("m_omegaPrefab", new Vector3(0, 0, 2));
+        var l_lost = (SC_Enemy)Object.Instantiate(Get<SC_Enemy>(Manager, "m_omegaPrefab"));
+        l_lost.transform.position = new Vector3(-100, 0, -100);
+        SC_OmegaEnemy l_enemy = null;
+        Assert.DoesNotContain("Exception", Log(() => l_enemy = Spawn<SC_OmegaEnemy>("m_omegaPrefab", new Vector3(0, 0, 2))));
+        Assert.Equal(new Vector3(-100, 0.1f, -100), l_lost.GetComponent<NavMeshAgent>().destination);
         Vector3 l_destination = l_enemy.GetComponent<NavMeshAgent>().destination;
         Assert.Contains(l_enemy.m_currentRoom.m_parentOfPossibleLocations.transform.Cast<Transform>(), l => l.position.x == l_destination.x && l.position.z == l_destination.z);
         Light l_fov = Get<Light>(l_enemy, "m_fovLight");

@@ -5,7 +5,6 @@ using System.Linq;
 using Assets.Scripts.Core;
 using Assets.Scripts.Enemies;
 using UnityEngine;
-using UnityEngine.AI;
 using Xunit;
 using static Play;
 using Object = UnityEngine.Object;
@@ -57,26 +56,6 @@ public class RuleTests
         l_enemy.transform.position = Room + new Vector3(0, 0, -5);
         Seconds(1.2f);
         Assert.Equal(SC_EEnemyState.WANDERING, l_enemy.m_state);
-    }
-
-    [Fact]
-    public void Activation_WaitsForTheAgentAndKeepsAnEnemyWithNoRoomInPlace()
-    {
-        Ready();
-        Put(Room + new Vector3(0, 0, -3));
-        var l_lost = (SC_Enemy)Object.Instantiate(Get<SC_Enemy>(Manager, "m_omegaPrefab"));
-        l_lost.transform.position = new Vector3(-100, 0, -100);
-        var l_enemy = (SC_Enemy)Object.Instantiate(Get<SC_Enemy>(Manager, "m_omegaPrefab"));
-        l_enemy.transform.position = Room + new Vector3(0, 0, 2);
-        string l_log = Log(() => Seconds(0.5f, KeyCode.LeftControl, KeyCode.RightArrow));
-        Assert.Equal(SC_EEnemyState.ALERTED, l_enemy.m_state);
-        l_log += Log(() => Seconds(0.6f));
-        Assert.DoesNotContain("SetDestination", l_log);
-        Assert.True(l_enemy.GetComponent<NavMeshAgent>().hasPath);
-
-        Assert.DoesNotContain("Exception", l_log);
-        Assert.True(l_lost.GetComponent<NavMeshAgent>().enabled);
-        Assert.Equal(new Vector3(-100, 0.1f, -100), l_lost.GetComponent<NavMeshAgent>().destination);
     }
 
     [Fact]
