@@ -93,7 +93,7 @@ public class SC_PlayerController : MonoBehaviour
 		if (direction.x != 0 || direction.z != 0)
         {
             m_playerTransform.rotation = Quaternion.Slerp(
-                m_playerTransform.transform.rotation,
+                m_playerTransform.rotation,
                 Quaternion.LookRotation(direction),
                 .15f
             );

@@ -274,7 +274,7 @@ namespace Assets.Scripts.Core
             }
 
             //Add alpha always at the end
-            InstantiateEnemyInRoom(m_alphaPrefab, m_mapGenerator.rooms[m_mapGenerator.rooms.Count - 1], m_mapGenerator.rooms[m_mapGenerator.rooms.Count - 1].GetComponent<SC_Room>().GetRandomLocation());
+            InstantiateEnemyInRoom(m_alphaPrefab, m_mapGenerator.rooms[m_mapGenerator.rooms.Count - 1], m_mapGenerator.rooms[m_mapGenerator.rooms.Count - 1].GetRandomLocation());
         }
 
         private void InstantiateEnemyInRoom(SC_Enemy p_enemyPrefab, SC_Room p_room, Vector3 p_location)
@@ -376,7 +376,7 @@ namespace Assets.Scripts.Core
                 m_canvasManager.OnNewArtifact(p_artifact);
             }
 
-            AddScoreVerbose("Obtained " + p_artifact.ToString(), m_scoreNewArtifactReward);
+            AddScoreVerbose("Obtained " + p_artifact, m_scoreNewArtifactReward);
             m_nbArtifactsObtained++;
 
             // Example: 3 per level on level index 1 opens the exit at the 6th artifact. Assumes an
@@ -562,7 +562,7 @@ namespace Assets.Scripts.Core
                 return Vector3.zero;
             }
 
-            return m_mapGenerator.rooms[p_roomIdx].GetComponent<SC_Room>().GetRandomLocation();
+            return m_mapGenerator.rooms[p_roomIdx].GetRandomLocation();
         }
 
         public void NextLevel()

@@ -277,7 +277,7 @@ namespace Assets.Scripts.Enemies
             // A crouching player makes an alerted enemy give up in half the time, e.g. 10 seconds
             // becomes 5.
             float delay = m_playerInstance.m_movementMode == EMovementMode.CROUCHING ? m_backToWanderingDelay * 0.5f : m_backToWanderingDelay;
-            if (m_debug) print("[ENEMY] delay until wandering back : " + delay.ToString());
+            if (m_debug) print("[ENEMY] delay until wandering back : " + delay);
             yield return new WaitForSeconds(delay);
 
             // Only returns to WANDERING if nothing changed the state during the wait.

@@ -158,7 +158,7 @@ namespace Assets.Scripts.MapGeneration
             Stack<Vector2> stackCells = new Stack<Vector2>();
 
             // initialisation de la première case au centre
-            int l_targetLevelHalfLength = (int)((m_targetLevelGridLength) * 0.5f);
+            int l_targetLevelHalfLength = (int)(m_targetLevelGridLength * 0.5f);
             m_roomCells[new Vector2(l_targetLevelHalfLength, l_targetLevelHalfLength)] = true;
             roomsCount++;
             stackCells.Push(new Vector2(l_targetLevelHalfLength + 1, l_targetLevelHalfLength));
