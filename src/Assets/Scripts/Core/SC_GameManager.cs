@@ -139,9 +139,7 @@ namespace Assets.Scripts.Core
         {
             if (_instance == null)
             {
-                GameObject tmp = new GameObject();
-                tmp.name = "GameManagerRuntime";
-                _instance = tmp.AddComponent<SC_GameManager>();
+                _instance = new GameObject("GameManagerRuntime").AddComponent<SC_GameManager>();
             }
             return _instance;
         }
@@ -311,8 +309,7 @@ namespace Assets.Scripts.Core
             }
             for (int i = 0; i < roomsToInstantiateItemsIn.Count; ++i)
             {
-                int genIdx = roomsToInstantiateItemsIn[i];
-                SC_Room room = m_mapGenerator.rooms[genIdx];
+                SC_Room room = m_mapGenerator.rooms[roomsToInstantiateItemsIn[i]];
 
                 //Test
                 if (i + m_nbArtifactsObtained >= m_artifactsPrefabs.Count)
@@ -429,8 +426,7 @@ namespace Assets.Scripts.Core
             SC_ScoreEntryData data = new SC_ScoreEntryData((m_newPlayerName.text.Trim() == "" || m_newPlayerName.text[0] == '\u200B') ? "NoName" : m_newPlayerName.text, scoreValue);
             string json = JsonUtility.ToJson(data);
 
-            DateTime time = DateTime.Now;
-            string filename = time.ToString("MMddHHmmss");
+            string filename = DateTime.Now.ToString("MMddHHmmss");
             using (StreamWriter writer = new StreamWriter(Path.Combine(Application.persistentDataPath, filename + ".json")))
             {
                 writer.Write(json);

@@ -64,20 +64,12 @@ namespace Assets.Scripts.Core
         void HideText()
         {
             // Needs an object tagged INTERACT_TEXT with a TextMeshProUGUI, or this throws.
-            var obj = GameObject.FindGameObjectWithTag("INTERACT_TEXT");
-
-            TextMeshProUGUI textMeshProUGUI = obj.GetComponent<TextMeshProUGUI>();
-
-            textMeshProUGUI.alpha = 0f;
+            GameObject.FindGameObjectWithTag("INTERACT_TEXT").GetComponent<TextMeshProUGUI>().alpha = 0f;
         }
         
         void ShowText()
         {
-            var obj = GameObject.FindGameObjectWithTag("INTERACT_TEXT");
-
-            TextMeshProUGUI textMeshProUGUI = obj.GetComponent<TextMeshProUGUI>();
-            
-            textMeshProUGUI.alpha = 1f;
+            GameObject.FindGameObjectWithTag("INTERACT_TEXT").GetComponent<TextMeshProUGUI>().alpha = 1f;
         }
     }
 }

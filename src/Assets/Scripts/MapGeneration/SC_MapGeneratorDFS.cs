@@ -142,10 +142,9 @@ namespace Assets.Scripts.MapGeneration
         {
             InitMap();
             // Forcer l'aléatoire
-            DateTime l_seedAsDateTime = DateTime.Now;
             // Reseeding from the clock ticks gives a different map on each run and on each retry.
             // The cast to int keeps only the low 32 bits.
-            Random.InitState((int)l_seedAsDateTime.Ticks);
+            Random.InitState((int)DateTime.Now.Ticks);
 
             // Le DFS fonctionne mieux avec des nombres impairs pour le nombre de cases en paramètres
             if (m_targetLevelGridLength % 2 == 0)
@@ -172,7 +171,7 @@ namespace Assets.Scripts.MapGeneration
                 // Every popped cell becomes a room even if the roll fails. The roll only decides
                 // whether its neighbours are explored, so rooms can appear that are only partly
                 // reached this way.
-                m_roomCells[new Vector2(currentCell.x, currentCell.y)] = true;
+                m_roomCells[currentCell] = true;
                 roomsCount++;
                 // Chances de générer une pièce.
                 // Si on crée, les pièces adjacentes sont supposées explorées, sinon, on arrête.
