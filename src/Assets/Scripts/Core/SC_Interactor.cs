@@ -28,7 +28,7 @@ namespace Assets.Scripts.Core
             }
         }
 
-        public abstract void OnInteractableEnter(SC_Interactable l_interactable);
-        public abstract void OnInteractableExit(SC_Interactable l_interactable);
+        public abstract void OnInteractableEnter(SC_Interactable p_interactable);
+        public abstract void OnInteractableExit(SC_Interactable p_interactable);
     }
 }

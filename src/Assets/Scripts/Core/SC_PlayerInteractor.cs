@@ -18,22 +18,22 @@ namespace Assets.Scripts.Core
             HideText();
         }
 
-        public override void OnInteractableEnter(SC_Interactable l_interactable)
+        public override void OnInteractableEnter(SC_Interactable p_interactable)
         {
             ShowText();
             // Only one interactable is held; entering a second replaces the first.
-            m_interactableCollided = l_interactable;
+            m_interactableCollided = p_interactable;
 
-            if (m_debug) print($"[PLAYER_INTERACTOR] Gained focus on {l_interactable.name}");
+            if (m_debug) print($"[PLAYER_INTERACTOR] Gained focus on {p_interactable.name}");
         }
 
-        public override void OnInteractableExit(SC_Interactable l_interactable)
+        public override void OnInteractableExit(SC_Interactable p_interactable)
         {
             // Only leaving the held interactable clears the focus.
-            if (m_interactableCollided == l_interactable)
+            if (m_interactableCollided == p_interactable)
             {
                 HideText();
-                if (m_debug) print($"[PLAYER_INTERACTOR] Lost focus on {l_interactable.name}");
+                if (m_debug) print($"[PLAYER_INTERACTOR] Lost focus on {p_interactable.name}");
                 m_interactableCollided = null;
             }
         }

@@ -243,28 +243,28 @@ namespace Assets.Scripts.MapGeneration
             }
         }
 
-        void CreateTapestriesFromRoom(GameObject l_newGO)
+        void CreateTapestriesFromRoom(GameObject p_newGO)
         {
             // Instancier les tapisseries
-            GameObject tapestryNorthGo = Instantiate(m_tapestryPrefab, l_newGO.transform).gameObject;
+            GameObject tapestryNorthGo = Instantiate(m_tapestryPrefab, p_newGO.transform).gameObject;
             tapestryNorthGo.name = "TapestryNorth";
             tapestryNorthGo.transform.Translate(new Vector3(0, m_tapestryHeight, m_tapestryDistanceFromTheCenter));
             tapestryNorthGo.transform.rotation = Quaternion.Euler(new Vector3(0, 180, 0));
             tapestryNorthGo.transform.localScale = m_tapestryScale;
 
-            GameObject tapestryEastGo = Instantiate(m_tapestryPrefab, l_newGO.transform).gameObject;
+            GameObject tapestryEastGo = Instantiate(m_tapestryPrefab, p_newGO.transform).gameObject;
             tapestryEastGo.name = "TapestryEast";
             tapestryEastGo.transform.Translate(new Vector3(m_tapestryDistanceFromTheCenter, m_tapestryHeight, 0));
             tapestryEastGo.transform.rotation = Quaternion.Euler(new Vector3(0, 270, 0));
             tapestryEastGo.transform.localScale = m_tapestryScale;
 
-            GameObject tapestrySouthGo = Instantiate(m_tapestryPrefab, l_newGO.transform).gameObject;
+            GameObject tapestrySouthGo = Instantiate(m_tapestryPrefab, p_newGO.transform).gameObject;
             tapestrySouthGo.name = "TapestrySouth";
             tapestrySouthGo.transform.Translate(new Vector3(0, m_tapestryHeight, -m_tapestryDistanceFromTheCenter));
             tapestrySouthGo.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
             tapestrySouthGo.transform.localScale = m_tapestryScale;
 
-            GameObject tapestryWestGo = Instantiate(m_tapestryPrefab, l_newGO.transform).gameObject;
+            GameObject tapestryWestGo = Instantiate(m_tapestryPrefab, p_newGO.transform).gameObject;
             tapestryWestGo.name = "TapestryWest";
             tapestryWestGo.transform.Translate(new Vector3(-m_tapestryDistanceFromTheCenter, m_tapestryHeight, 0));
             tapestryWestGo.transform.rotation = Quaternion.Euler(new Vector3(0, 90, 0));
