@@ -46,7 +46,7 @@ public class JobTests
     {
         Start();
         Assert.True(Map.roomsCount > 5);
-        var l_cells = Map.rooms.ToDictionary(r => (X: (int)(r.transform.position.x / 12), Y: (int)(r.transform.position.z / 12)));
+        var l_cells = Map.rooms.ToDictionary(r => (X: (int)(r.transform.position.x / MainScene.c_roomSize), Y: (int)(r.transform.position.z / MainScene.c_roomSize)));
         Assert.All(l_cells.Keys, c => Assert.InRange(c.X, 0, 4));
         foreach (var (l_cell, l_room) in l_cells)
         {
@@ -139,7 +139,7 @@ public class JobTests
     {
         SC_GameManager l_manager = Ready();
         SC_Room l_first = l_manager.m_currentRoom;
-        SC_Room l_next = Map.rooms.First(r => Vector3.Distance(r.transform.position, l_first.transform.position) == 12);
+        SC_Room l_next = Map.rooms.First(r => Vector3.Distance(r.transform.position, l_first.transform.position) == MainScene.c_roomSize);
         Assert.Equal($"Room : #{l_first.m_id}", Hud("RoomText").text);
 
         int l_score = Score;
@@ -265,7 +265,7 @@ public class JobTests
         SC_GameManager l_manager = Ready();
         Transform l_panel = Get<GameObject>(SC_MiniMapManager.Get(), "m_panel").transform;
         Assert.Equal(Map.rooms.Count, l_panel.childCount);
-        Assert.All(Map.rooms, r => Assert.Contains(l_panel.Cast<Transform>(), m => m.localPosition == new Vector3(r.transform.position.x / 12, r.transform.position.z / 12, 0)));
+        Assert.All(Map.rooms, r => Assert.Contains(l_panel.Cast<Transform>(), m => m.localPosition == new Vector3(r.transform.position.x / MainScene.c_roomSize, r.transform.position.z / MainScene.c_roomSize, 0)));
 
         Engine.Frame(KeyCode.Tab);
         Assert.False(l_panel.gameObject.activeSelf);
